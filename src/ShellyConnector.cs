@@ -95,8 +95,9 @@ namespace ShellyConnector
                             _algorithm = parameters["algorithm"];
                             _qop = parameters["qop"];
                             
-                            // True only when all four values were read; this method does not reset
-                            // the nonce count.
+                            // True only when all four values were read; a new nonce starts a new
+                            // count sequence, so the count goes back to 1.
+                            _nc = 1;
                             return true;
                         }
                     }
@@ -290,7 +291,7 @@ namespace ShellyConnector
         /// Switches one relay through the relay endpoint. Door numbers start at 1 and are changed
         /// to the device's 0-based relay index.
         /// </summary>
-        private bool OpenRelay(int realyIndex, bool openOrClose, bool manualOpen, int time)
+        private bool OpenRelay(int realyIndex, bool openOrClose, bool manualOpen, int time, bool renewChallenge = true)
         {
             try
             {
@@ -350,8 +351,13 @@ namespace ShellyConnector
                     var result = response2.Content.ReadAsStringAsync().Result;
                     
                     LogMessage($"Comando enviado para relé {realyIndex}: {turn}, Resposta: {result}");
-                    // A 401 or other error status returns false without an exception; the response
-                    // body is logged first either way.
+                    // A 401 means the stored challenge is missing or its nonce has expired: a fresh
+                    // one is read and the command is sent once more (door realyIndex + 1 is this
+                    // relay). A second 401 or other error status returns false without an exception.
+                    if (response2.StatusCode == HttpStatusCode.Unauthorized && renewChallenge && GetAuthParameters())
+                    {
+                        return OpenRelay(realyIndex + 1, openOrClose, manualOpen, time, false);
+                    }
                     return response2.IsSuccessStatusCode;
                 }
             }

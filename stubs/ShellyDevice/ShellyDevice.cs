@@ -24,7 +24,7 @@ namespace Stubs
     public class ShellyDevice
     {
         private const string Realm = "shelly-stand-in";
-        private readonly string _nonce = Guid.NewGuid().ToString("N");
+        private string _nonce = Guid.NewGuid().ToString("N");
         private readonly string _login;
         private readonly string _password;
         private readonly string _model;
@@ -52,6 +52,12 @@ namespace Stubs
         public void Stop()
         {
             _listener.Close();
+        }
+
+        /// <summary>Lets the nonce expire: from now on only a new challenge's nonce is accepted.</summary>
+        public void ExpireNonce()
+        {
+            _nonce = Guid.NewGuid().ToString("N");
         }
 
         private async Task Listen()

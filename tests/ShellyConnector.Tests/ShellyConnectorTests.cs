@@ -68,6 +68,10 @@ namespace ShellyConnector.Tests
 
             Assert.True(connector.UnlockDoor(3, 2));
             Assert.Equal(3, _device.Relays[1].TimerSeconds);
+
+            _device.ExpireNonce();
+            Assert.True(connector.UnlockDoor("7", 4, 2, false));
+            Assert.Equal(4, _device.Relays[1].TimerSeconds);
         }
 
         [Fact]
