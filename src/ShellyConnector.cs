@@ -291,20 +291,20 @@ namespace ShellyConnector
         /// Switches one relay through the relay endpoint. Door numbers start at 1 and are changed
         /// to the device's 0-based relay index.
         /// </summary>
-        private bool OpenRelay(int realyIndex, bool openOrClose, bool manualOpen, int time, bool renewChallenge = true)
+        private bool OpenRelay(int relayIndex, bool openOrClose, bool manualOpen, int time, bool renewChallenge = true)
         {
             try
             {
                 // Door 1 becomes relay 0 and door 2 becomes relay 1; 0 or any negative number also
                 // maps to relay 0.
-                realyIndex = (realyIndex > 0) ? (realyIndex - 1) : 0;
+                relayIndex = (relayIndex > 0) ? (relayIndex - 1) : 0;
                 string turn = openOrClose ? "on" : "off";
                 // With a timer the device turns the relay back off after that many seconds.
                 // Example: door 2, delay 5, not manual gives /relay/1?turn=on&timer=5.
                 string timer = manualOpen ? string.Empty : $"&timer={time}";
                 // The path and query built here have to match the uri used in the digest hash and
                 // header below, character for character.
-                HTTP_Req = $"http://{_ip}:{_port}/relay/{realyIndex}?turn={turn}{timer}";
+                HTTP_Req = $"http://{_ip}:{_port}/relay/{relayIndex}?turn={turn}{timer}";
                 
                 using (var client = new System.Net.Http.HttpClient())
                 {
@@ -322,7 +322,7 @@ namespace ShellyConnector
                         string HA1 = CalculateSHA256Hash($"{_communicationLogin}:{_realm}:{_communicationPassword}");
                         // The method and uri are hashed exactly as sent, including the query
                         // string.
-                        string HA2 = CalculateSHA256Hash($"GET:/relay/{realyIndex}?turn={turn}{timer}");
+                        string HA2 = CalculateSHA256Hash($"GET:/relay/{relayIndex}?turn={turn}{timer}");
                         // Combines the hashes in the order HA1:nonce:nc:cnonce:qop:HA2 to give the
                         // digest response value.
                         string response = CalculateSHA256Hash($"{HA1}:{_nonce}:{nonce}:{cnonce}:{_qop}:{HA2}");
@@ -331,7 +331,7 @@ namespace ShellyConnector
                         // are quoted; changing the quoting changes how the device reads the
                         // header.
                         string authHeader = $"Digest username=\"{_communicationLogin}\", realm=\"{_realm}\", nonce=\"{_nonce}\", " +
-                                            $"uri=\"/relay/{realyIndex}?turn={turn}{timer}\", algorithm={_algorithm}, " +
+                                            $"uri=\"/relay/{relayIndex}?turn={turn}{timer}\", algorithm={_algorithm}, " +
                                             $"qop={_qop}, nc={nonce}, cnonce=\"{cnonce}\", response=\"{response}\"";
                         
                         // The header is added to this new client's default headers, so it applies
@@ -350,20 +350,20 @@ namespace ShellyConnector
                     var response2 = client.GetAsync(HTTP_Req).Result;
                     var result = response2.Content.ReadAsStringAsync().Result;
                     
-                    LogMessage($"Comando enviado para relé {realyIndex}: {turn}, Resposta: {result}");
+                    LogMessage($"Comando enviado para relé {relayIndex}: {turn}, Resposta: {result}");
                     // A 401 means the stored challenge is missing or its nonce has expired: a fresh
-                    // one is read and the command is sent once more (door realyIndex + 1 is this
+                    // one is read and the command is sent once more (door relayIndex + 1 is this
                     // relay). A second 401 or other error status returns false without an exception.
                     if (response2.StatusCode == HttpStatusCode.Unauthorized && renewChallenge && GetAuthParameters())
                     {
-                        return OpenRelay(realyIndex + 1, openOrClose, manualOpen, time, false);
+                        return OpenRelay(relayIndex + 1, openOrClose, manualOpen, time, false);
                     }
                     return response2.IsSuccessStatusCode;
                 }
             }
             catch (Exception ex)
             {
-                LogMessage($"Erro ao acionar relé {realyIndex}: {ex.Message}", ex);
+                LogMessage($"Erro ao acionar relé {relayIndex}: {ex.Message}", ex);
                 return false;
             }
         }
