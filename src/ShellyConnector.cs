@@ -311,9 +311,9 @@ namespace ShellyConnector
                     // Adicionar autenticação Digest se necessário
                     if (!string.IsNullOrEmpty(_communicationLogin) && !string.IsNullOrEmpty(_communicationPassword))
                     {
-                        // Despite its name, this variable holds the nonce count as 8 zero-padded
-                        // digits, for example 1 becomes "00000001".
-                        string nonce = _nc.ToString("D8"); // Número de contagem
+                        // The nonce count as 8 zero-padded digits, for example 1 becomes
+                        // "00000001".
+                        string nonceCount = _nc.ToString("D8"); // Número de contagem
                         // The client nonce is the first 8 hex characters of a new GUID, so it
                         // changes with every request.
                         string cnonce = Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -325,14 +325,14 @@ namespace ShellyConnector
                         string HA2 = CalculateSHA256Hash($"GET:/relay/{relayIndex}?turn={turn}{timer}");
                         // Combines the hashes in the order HA1:nonce:nc:cnonce:qop:HA2 to give the
                         // digest response value.
-                        string response = CalculateSHA256Hash($"{HA1}:{_nonce}:{nonce}:{cnonce}:{_qop}:{HA2}");
+                        string response = CalculateSHA256Hash($"{HA1}:{_nonce}:{nonceCount}:{cnonce}:{_qop}:{HA2}");
                         
                         // algorithm, qop and nc are written without quotes while the other fields
                         // are quoted; changing the quoting changes how the device reads the
                         // header.
                         string authHeader = $"Digest username=\"{_communicationLogin}\", realm=\"{_realm}\", nonce=\"{_nonce}\", " +
                                             $"uri=\"/relay/{relayIndex}?turn={turn}{timer}\", algorithm={_algorithm}, " +
-                                            $"qop={_qop}, nc={nonce}, cnonce=\"{cnonce}\", response=\"{response}\"";
+                                            $"qop={_qop}, nc={nonceCount}, cnonce=\"{cnonce}\", response=\"{response}\"";
                         
                         // The header is added to this new client's default headers, so it applies
                         // only to the one request sent below.
