@@ -325,14 +325,14 @@ namespace ShellyConnector
                         string HA2 = CalculateSHA256Hash($"GET:/relay/{relayIndex}?turn={turn}{timer}");
                         // Combines the hashes in the order HA1:nonce:nc:cnonce:qop:HA2 to give the
                         // digest response value.
-                        string response = CalculateSHA256Hash($"{HA1}:{_nonce}:{nonceCount}:{cnonce}:{_qop}:{HA2}");
+                        string digestResponse = CalculateSHA256Hash($"{HA1}:{_nonce}:{nonceCount}:{cnonce}:{_qop}:{HA2}");
                         
                         // algorithm, qop and nc are written without quotes while the other fields
                         // are quoted; changing the quoting changes how the device reads the
                         // header.
                         string authHeader = $"Digest username=\"{_communicationLogin}\", realm=\"{_realm}\", nonce=\"{_nonce}\", " +
                                             $"uri=\"/relay/{relayIndex}?turn={turn}{timer}\", algorithm={_algorithm}, " +
-                                            $"qop={_qop}, nc={nonceCount}, cnonce=\"{cnonce}\", response=\"{response}\"";
+                                            $"qop={_qop}, nc={nonceCount}, cnonce=\"{cnonce}\", response=\"{digestResponse}\"";
                         
                         // The header is added to this new client's default headers, so it applies
                         // only to the one request sent below.
@@ -347,18 +347,18 @@ namespace ShellyConnector
                     client.Timeout = TimeSpan.FromSeconds(5);
                     // Blocking on .Result keeps the method synchronous like the rest of the base
                     // class interface.
-                    var response2 = client.GetAsync(HTTP_Req).Result;
-                    var result = response2.Content.ReadAsStringAsync().Result;
+                    var response = client.GetAsync(HTTP_Req).Result;
+                    var result = response.Content.ReadAsStringAsync().Result;
                     
                     LogMessage($"Comando enviado para relé {relayIndex}: {turn}, Resposta: {result}");
                     // A 401 means the stored challenge is missing or its nonce has expired: a fresh
                     // one is read and the command is sent once more (door relayIndex + 1 is this
                     // relay). A second 401 or other error status returns false without an exception.
-                    if (response2.StatusCode == HttpStatusCode.Unauthorized && renewChallenge && GetAuthParameters())
+                    if (response.StatusCode == HttpStatusCode.Unauthorized && renewChallenge && GetAuthParameters())
                     {
                         return OpenRelay(relayIndex + 1, openOrClose, manualOpen, time, false);
                     }
-                    return response2.IsSuccessStatusCode;
+                    return response.IsSuccessStatusCode;
                 }
             }
             catch (Exception ex)
