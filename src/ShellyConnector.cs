@@ -398,7 +398,7 @@ namespace ShellyConnector
         /// Toggles a relay using the number exactly as given, with no change from 1-based to
         /// 0-based like the one OpenRelay makes.
         /// </summary>
-        private bool doPost(int doorNumber)
+        private bool ToggleRelay(int doorNumber)
         {
             try
             {
