@@ -21,7 +21,7 @@ namespace ShellyConnector
         /// Holds the last URL built by whichever method ran most recently; each method rebuilds it
         /// before use, so it carries no state between calls.
         /// </summary>
-        private string HTTP_Req = null;
+        private string _requestUrl = null;
         /// <summary>
         /// Digest challenge values (realm, nonce, algorithm, qop) are filled from a 401 response in
         /// ConnectEthernet or GetAuthParameters and reused by OpenRelay for every later command.
@@ -63,14 +63,14 @@ namespace ShellyConnector
             {
                 // Relay 0 is used only as a probe; the request carries no credentials, so a
                 // protected device answers 401 and sends its challenge.
-                HTTP_Req = $"http://{_ip}:{_port}/relay/0";
+                _requestUrl = $"http://{_ip}:{_port}/relay/0";
                 
                 // A new HttpClient is created and disposed for each call, so no connection or
                 // header state is shared between requests.
                 using (var client = new System.Net.Http.HttpClient())
                 {
                     // Inicia uma requisição sem autenticação para que o servidor retorne os parâmetros de autenticação
-                    var response = client.GetAsync(HTTP_Req).Result;
+                    var response = client.GetAsync(_requestUrl).Result;
 
                     // Extrair os headers de autenticação necessários (realm, nonce, algorithm, qop)
                     if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
@@ -131,13 +131,13 @@ namespace ShellyConnector
 
                 // Same unauthenticated probe as GetAuthParameters, so a protected device replies
                 // 401 and sends its challenge.
-                HTTP_Req = $"http://{_ip}:{_port}/relay/0";
+                _requestUrl = $"http://{_ip}:{_port}/relay/0";
                 
                 using (var client = new System.Net.Http.HttpClient())
                 {
                   
                     // Inicia uma requisição sem autenticação para que o servidor retorne os parâmetros de autenticação
-                    var response = client.GetAsync(HTTP_Req).Result;
+                    var response = client.GetAsync(_requestUrl).Result;
 
                     // Extrair os headers de autenticação necessários (realm, nonce, algorithm, qop)
                     if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
@@ -204,12 +204,12 @@ namespace ShellyConnector
                 LogMessage("Reiniciando dispositivo Shelly: " + _ip);
                 
                 // Endpoint para reiniciar o dispositivo Shelly
-                HTTP_Req = $"http://{_ip}:{_port}/reboot";
+                _requestUrl = $"http://{_ip}:{_port}/reboot";
                 
                 // The older HttpWebRequest API is used here, with NetworkCredential, so the
                 // framework handles the authentication handshake itself instead of using the
                 // stored digest values.
-                var request = (HttpWebRequest)WebRequest.Create(HTTP_Req);
+                var request = (HttpWebRequest)WebRequest.Create(_requestUrl);
                 
                 // Credentials are attached only when both login and password are set; otherwise
                 // the request goes out without authentication.
@@ -304,7 +304,7 @@ namespace ShellyConnector
                 string timer = manualOpen ? string.Empty : $"&timer={time}";
                 // The path and query built here have to match the uri used in the digest hash and
                 // header below, character for character.
-                HTTP_Req = $"http://{_ip}:{_port}/relay/{relayIndex}?turn={turn}{timer}";
+                _requestUrl = $"http://{_ip}:{_port}/relay/{relayIndex}?turn={turn}{timer}";
                 
                 using (var client = new System.Net.Http.HttpClient())
                 {
@@ -347,7 +347,7 @@ namespace ShellyConnector
                     client.Timeout = TimeSpan.FromSeconds(5);
                     // Blocking on .Result keeps the method synchronous like the rest of the base
                     // class interface.
-                    var response = client.GetAsync(HTTP_Req).Result;
+                    var response = client.GetAsync(_requestUrl).Result;
                     var result = response.Content.ReadAsStringAsync().Result;
                     
                     LogMessage($"Comando enviado para relé {relayIndex}: {turn}, Resposta: {result}");
@@ -403,9 +403,9 @@ namespace ShellyConnector
             try
             {
                 // toggle=true flips the current relay state instead of setting it to on or off.
-                HTTP_Req = $"http://{_ip}:{_port}/relay/{doorNumber}?toggle=true";
+                _requestUrl = $"http://{_ip}:{_port}/relay/{doorNumber}?toggle=true";
 
-                var request = (HttpWebRequest)WebRequest.Create(HTTP_Req);
+                var request = (HttpWebRequest)WebRequest.Create(_requestUrl);
                 if (!string.IsNullOrEmpty(_communicationLogin) && !string.IsNullOrEmpty(_communicationPassword))
                 {
                     request.Credentials = new NetworkCredential(_communicationLogin, _communicationPassword);
@@ -559,9 +559,9 @@ namespace ShellyConnector
                 }
                 
                 // The settings endpoint is used both here and in ProductCode.
-                HTTP_Req = $"http://{_ip}:{_port}/settings";
+                _requestUrl = $"http://{_ip}:{_port}/settings";
                 
-                var request = (HttpWebRequest)WebRequest.Create(HTTP_Req);
+                var request = (HttpWebRequest)WebRequest.Create(_requestUrl);
                 
                 if (!string.IsNullOrEmpty(_communicationLogin) && !string.IsNullOrEmpty(_communicationPassword))
                 {
@@ -640,9 +640,9 @@ namespace ShellyConnector
                     }
                 }
                 
-                HTTP_Req = $"http://{_ip}:{_port}/settings";
+                _requestUrl = $"http://{_ip}:{_port}/settings";
                 
-                var request = (HttpWebRequest)WebRequest.Create(HTTP_Req);
+                var request = (HttpWebRequest)WebRequest.Create(_requestUrl);
                 
                 if (!string.IsNullOrEmpty(_communicationLogin) && !string.IsNullOrEmpty(_communicationPassword))
                 {
@@ -1368,9 +1368,9 @@ namespace ShellyConnector
 
                 // The root URL is requested only to see whether the device answers; the body is
                 // not read.
-                HTTP_Req = $"http://{_ip}:{_port}";
+                _requestUrl = $"http://{_ip}:{_port}";
                 
-                var request = (HttpWebRequest)WebRequest.Create(HTTP_Req);
+                var request = (HttpWebRequest)WebRequest.Create(_requestUrl);
                 
                 if (!string.IsNullOrEmpty(_communicationLogin) && !string.IsNullOrEmpty(_communicationPassword))
                 {
