@@ -270,7 +270,7 @@ namespace ShellyConnector
         {
             try
             {
-                LogMessage("Acionando porta/relé " + doorNumber.ToString() + " no dispositivo Shelly: " + _ip);
+                LogMessage("Acionando porta/relé " + doorNumber + " no dispositivo Shelly: " + _ip);
                 
                 // OpenRelay catches its own exceptions, so the catch below only handles failures
                 // from the log call.
@@ -601,8 +601,7 @@ namespace ShellyConnector
                                     {
                                         // Quotes and spaces are trimmed from both ends only; a
                                         // value containing a comma is cut short at that comma.
-                                        string version = result.Substring(valueStart, valueEnd - valueStart).Trim('"', ' ');
-                                        return version;
+                                        return result.Substring(valueStart, valueEnd - valueStart).Trim('"', ' ');
                                     }
                                 }
                             }
@@ -679,8 +678,7 @@ namespace ShellyConnector
                                         
                                         if (valueEnd > valueStart)
                                         {
-                                            string model = result.Substring(valueStart, valueEnd - valueStart).Trim('"', ' ');
-                                            return model;
+                                            return result.Substring(valueStart, valueEnd - valueStart).Trim('"', ' ');
                                         }
                                     }
                                 }
@@ -873,9 +871,6 @@ namespace ShellyConnector
 
         public override DataTable GetUserInfo(int dwEnrollNumber)
         {
-            // Stays null; callers get null rather than an empty table.
-            DataTable retDt = null;
-
             try
             {
                 throw new Exception(); // Não aplicável a dispositivos Shelly
@@ -886,13 +881,12 @@ namespace ShellyConnector
                 _lastErrorString = GetStringFromLastError();
                 ErrorConnectingDevice(this, new DeviceConnErrorEventArgs(_idDevice, _name, _ip, DateTime.Now, _lastErrorString));
             }
-            return retDt;
+            // Callers get null rather than an empty table.
+            return null;
         }
 
         public override DataTable GetAllUserInfo()
         {
-            DataTable retDt = null;
-
             try
             {
                 throw new Exception(); // Não aplicável a dispositivos Shelly
@@ -903,7 +897,7 @@ namespace ShellyConnector
                 _lastErrorString = GetStringFromLastError();
                 ErrorConnectingDevice(this, new DeviceConnErrorEventArgs(_idDevice, _name, _ip, DateTime.Now, _lastErrorString));
             }
-            return retDt;
+            return null;
         }
 
         public override DataTable GetAllUserInfo(bool getFingerPrints, bool getFaces, bool getPalm)
